@@ -22,11 +22,11 @@ public class HintController : MonoBehaviour, IPointerClickHandler {
 
     public bool Enabled {
         get {
-            var ce = GetComponentInChildren<ICanvasEnable>();
+            var ce = GetComponentInChildren<ICanvasEnable>(true);
             return ce.Enabled;
         }
         set {
-            var ce = GetComponentInChildren<ICanvasEnable>();
+            var ce = GetComponentInChildren<ICanvasEnable>(true);
             ce.Enabled = value;
         }
     }

@@ -97,7 +97,7 @@ public class Main : GameBase
       var actors = new Dictionary<string, Transform>();
 
       var ActorCanvas = GetComponentInChildren<ActorRoot>(true);
-      var acts = ActorCanvas.GetComponentInChildren<Actors>();
+      var acts = ActorCanvas.GetComponentInChildren<Actors>(true);
       for(int i = 0; i < acts.Length; i++)
       {
         actors[acts[i].name] = acts[i];

@@ -1,0 +1,4 @@
+using System;
+
+Host.Start();
+Host.Run(Console.In);
