@@ -147,7 +147,7 @@ public static class Scenes
 
         main.Cards = Cards();
         main.Music = Node("Music", null).AddComponent<AudioSource>();
-        Node("Lamp", null).AddComponent<FlickerLight>().Colors = new[] { new Color(1f, 0.8f, 0.5f), new Color(1f, 0.6f, 0.3f) };
+        Node("Lamp Light", null).AddComponent<FlickerLight>().Colors = new[] { new Color(1f, 0.8f, 0.5f), new Color(1f, 0.6f, 0.3f) };
     }
 
     static GameObject Node(string name, Transform parent, bool active = true)

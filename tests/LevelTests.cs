@@ -68,7 +68,7 @@ public class LevelTests : Play
         Do("wait 21.6");
         var card = Object.FindObjectOfType<HintController>();
         var location = Find("Hint Location").transform.position;
-        Assert.True(Vector3.Distance(card.transform.position, location) < 0.05f);
+        Assert.True((card.transform.position - location).magnitude < 0.05f);
         Assert.True(card.Enabled);
 
         Do("click " + Listed()[0], "wait 1.6");
@@ -181,7 +181,7 @@ public class LevelTests : Play
     {
         StartLevel("MagicShop");
         SkipDialogue();
-        Do("click " + Listed()[0]);
+        Do("click " + Listed()[0], "click " + Listed()[1], "wait 1.6");
         UnityEngine.SceneManagement.SceneManager.LoadScene("MagicShop");
         Do("wait 1.1");
         SkipDialogue();

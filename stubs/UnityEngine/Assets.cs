@@ -27,7 +27,7 @@ namespace UnityEngine
                 min = new Vector3(Math.Min(min.x, v.x), Math.Min(min.y, v.y), Math.Min(min.z, v.z));
                 max = new Vector3(Math.Max(max.x, v.x), Math.Max(max.y, v.y), Math.Max(max.z, v.z));
             }
-            bounds = new Bounds { center = (min + max) * 0.5f, size = max - min };
+            bounds = new Bounds { center = (min + max) * 0.5f };
         }
     }
 

@@ -16,7 +16,7 @@ namespace UnityEngine
         /// <summary>Scene builders by scene name, registered by the host.</summary>
         public static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
         public static bool HasQuit { get; internal set; }
-        public static int Frame { get; private set; }
+        static int Frame;
         /// <summary>Exceptions thrown by scripts; as in Unity, each is logged and play goes on.</summary>
         public static int Errors { get; private set; }
 
@@ -62,7 +62,6 @@ namespace UnityEngine
                     pendingLoad = null;
                     SceneManager.LoadScene(op.sceneName);
                     op.progress = 1f;
-                    op.isDone = true;
                 }
             }
             while (destroyQueue.Count > 0)
@@ -181,7 +180,7 @@ namespace UnityEngine
             if (co.done) return;
             if (co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) { co.done = true; return; }
             var wait = co.routine.Current;
-            if (co.lastFrame >= 0 && (wait is Coroutine inner && !inner.done || wait is AsyncOperation op && !op.isDone)) return;
+            if (co.lastFrame >= 0 && wait is Coroutine inner && !inner.done) return;
             co.lastFrame = Frame;
             try { if (!co.routine.MoveNext()) co.done = true; }
             catch (Exception e) { co.done = true; Report(e); }

@@ -5,7 +5,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal string sceneName;
-        public bool isDone { get; internal set; }
         public float progress { get; internal set; }
         public bool allowSceneActivation = true;
     }

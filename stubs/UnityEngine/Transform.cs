@@ -12,11 +12,7 @@ namespace UnityEngine
         public Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
-        public Transform parent
-        {
-            get { return _parent; }
-            set { SetParent(value, true); }
-        }
+        public Transform parent { get { return _parent; } }
 
         public Transform root { get { return _parent == null ? this : _parent.root; } }
         public int childCount { get { return children.Count; } }
