@@ -49,11 +49,7 @@ namespace UnityEngine
         public bool SetPass(int pass) { return true; }
     }
 
-    public class Texture : Object
-    {
-        public int width;
-        public int height;
-    }
+    public class Texture : Object { }
 
     public class Texture2D : Texture { }
 
@@ -68,9 +64,9 @@ namespace UnityEngine
         static GameObject holder;
 
         /// <summary>
-        /// .json or .txt gives a TextAsset, .png a Texture2D sized from its header, and for a
-        /// component type a prefab-like object holding that component: it is active itself but kept
-        /// out of the scene, so only its instances show.
+        /// .json or .txt gives a TextAsset, .png a Texture2D, and for a component type a prefab-like
+        /// object holding that component: it is active itself but kept out of the scene, so only its
+        /// instances show.
         /// </summary>
         public static T Load<T>(string path) where T : Object
         {
@@ -83,10 +79,7 @@ namespace UnityEngine
             }
             if (!File.Exists(file + ".png")) return null;
             if (typeof(T).IsAssignableFrom(typeof(Texture2D)))
-            {
-                var bytes = File.ReadAllBytes(file + ".png");
-                return (T)(Object)new Texture2D { name = name, width = BigEndian(bytes, 16), height = BigEndian(bytes, 20) };
-            }
+                return (T)(Object)new Texture2D { name = name };
             if (!typeof(Component).IsAssignableFrom(typeof(T))) return null;
             if (holder == null)
             {
@@ -98,8 +91,6 @@ namespace UnityEngine
             go.transform.SetParent(holder.transform, false);
             return (T)(Object)go.AddComponent(typeof(T));
         }
-
-        static int BigEndian(byte[] b, int at) { return b[at] << 24 | b[at + 1] << 16 | b[at + 2] << 8 | b[at + 3]; }
     }
 
     public static class PlayerPrefs

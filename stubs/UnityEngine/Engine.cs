@@ -38,19 +38,19 @@ namespace UnityEngine
             var live = ActiveObjects().SelectMany(g => g.components).ToList();
             foreach (var c in live)
             {
-                if (c is MonoBehaviour && !c.started && Runs(c))
+                if (c is MonoBehaviour && !c.startSent && Runs(c))
                 {
-                    c.started = true;
+                    c.startSent = true;
                     if (Send(c, "Start") is IEnumerator routine) ((MonoBehaviour)c).StartCoroutine(routine);
                 }
             }
             foreach (var c in live)
-                if (Runs(c) && (c.started || !(c is MonoBehaviour))) Send(c, "Update");
+                if (Runs(c) && (c.startSent || !(c is MonoBehaviour))) Send(c, "Update");
             foreach (var co in coroutines.ToArray())
                 if (co.lastFrame != Frame) Resume(co);
             coroutines.RemoveAll(co => co.done);
             foreach (var c in live)
-                if (Runs(c) && c.started) Send(c, "LateUpdate");
+                if (Runs(c) && c.startSent) Send(c, "LateUpdate");
             foreach (var c in live)
                 if (c is Renderer r && r.enabled && Runs(c)) c.gameObject.SendMessage("OnWillRenderObject");
             if (pendingLoad != null)

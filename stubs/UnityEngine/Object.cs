@@ -28,7 +28,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return !IsNull(o); }
         public override bool Equals(object other) { return other is Object o ? this == o : other == null && destroyed; }
         public override int GetHashCode() { return base.GetHashCode(); }
-        public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         protected virtual Object CloneObject() { return (Object)MemberwiseClone(); }
 
@@ -57,7 +56,7 @@ namespace UnityEngine
 
         static GameObject CloneHierarchy(GameObject source, Transform parent, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(source.name) { tag = source.tag, layer = source.layer };
+            var go = new GameObject(source.name) { tag = source.tag };
             go.activeSelfFlag = source.activeSelfFlag;
             go.transform.SetParent(parent, false);
             go.transform.localPosition = source.transform.localPosition;
@@ -88,13 +87,6 @@ namespace UnityEngine
                     var value = f.GetValue(from);
                     if (value is Object o && map.TryGetValue(o, out var mapped))
                         value = mapped;
-                    else if (value is Object[] array)
-                    {
-                        var copy = (Object[])array.Clone();
-                        for (int i = 0; i < copy.Length; i++)
-                            if (copy[i] != null && map.TryGetValue(copy[i], out var m)) copy[i] = m;
-                        value = copy;
-                    }
                     f.SetValue(to, value);
                 }
             }
@@ -133,7 +125,6 @@ namespace UnityEngine
         [NonSerialized] internal bool activeSelfFlag = true;
         [NonSerialized] Transform _transform;
         public string tag = "Untagged";
-        public int layer;
 
         public GameObject(string name = "New Game Object")
         {
@@ -214,7 +205,7 @@ namespace UnityEngine
         [NonSerialized] internal GameObject owner;
         [NonSerialized] internal bool awoken;
         [NonSerialized] internal bool enabledSent;
-        [NonSerialized] internal bool started;
+        [NonSerialized] internal bool startSent;
 
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner.transform; } }
