@@ -113,28 +113,43 @@ public static class Host
         var name = go.name;
         var group = go.GetComponent<CanvasGroup>();
         var faded = group != null && group.alpha < 1f ? string.Format(CultureInfo.InvariantCulture, " (alpha {0:0.00})", group.alpha) : "";
+        var plane = go.GetComponent<CurvedPlane>();
+        if (plane != null)
+            return string.Format(CultureInfo.InvariantCulture, "backdrop {0}: {1} degrees wide, {2} vertices", name, plane.Angle, go.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
         var sprite = go.GetComponent<CurvedSprite>();
         if (sprite != null)
         {
             var col = go.GetComponent<Collider>();
             var kind = go.GetComponent<MainMenuOption>() != null ? "picture" : go.GetComponent<GazableSprite>() != null ? "item" : "overlay";
-            return string.Format(CultureInfo.InvariantCulture, "{0} {1}{2} opacity {3:0.00}", kind, name, col != null && col.enabled ? "" : " (not clickable)", sprite.Color.a);
+            var center = go.transform.TransformPoint(sprite.Center);
+            // The opacity is the material's, which the sprite sets from its Color as it renders.
+            return string.Format(CultureInfo.InvariantCulture, "{0} {1} at {2:0} degrees right, {3:0} up{4} opacity {5:0.00}", kind, name,
+                Math.Round(Math.Atan2(center.x, center.z) * 180 / Math.PI) + 0.0, Math.Round(Math.Asin(center.y / center.magnitude) * 180 / Math.PI) + 0.0,
+                col == null || !col.enabled ? " (not clickable)" : col is SphereCollider ? " (sphere collider)" : "", go.GetComponent<Renderer>().sharedMaterial.color.a);
         }
         var slot = go.GetComponent<InventorySlot>();
         if (slot != null)
-            return "slot: " + (slot.Item == null ? "empty" : slot.Item.Name) + (go.GetComponent<Image>().color == Color.green ? " (found)" : "");
+            return string.Format(CultureInfo.InvariantCulture, "slot: {0}{1}, picture {2:0.00} x {3:0.00}, {4} found effects", slot.Item == null ? "empty" : slot.Item.Name,
+                go.GetComponent<Image>().color == Color.green ? " (found)" : "", slot.ObjectImage.transform.localScale.x, slot.ObjectImage.transform.localScale.y,
+                go.GetComponentsInChildren<ParticleSystem>().Length);
+        if (go.GetComponent<FaceForward>() != null || go.GetComponent<FaceForwardInventory>() != null)
+            return name + " facing " + go.transform.forward;
+        var light = go.GetComponent<Light>();
+        if (light != null)
+            return string.Format(CultureInfo.InvariantCulture, "light {0}: hue {1:0.000}", name, Utils.Graphics.HSBColor.FromColor(light.color).h);
         var button = go.GetComponent<Button>();
         if (button != null)
             return "button [" + name + ": " + go.GetComponentInChildren<Text>().text + "]" + (button.enabled ? "" : " (off)") + faded;
         var hint = go.GetComponent<HintController>();
         if (hint != null)
-            return "hint card " + name + " (" + go.GetComponent<Animator>().CurrentState + ")";
+            return "hint card " + name + " (" + go.GetComponent<Animator>().CurrentState + ", glow " + (hint.Enabled ? "on" : "off") + ") at " + go.transform.position;
         var skeleton = go.GetComponent<SkeletonAnimation>();
         if (skeleton != null)
             return "actor " + go.transform.parent.name + " (animation " + (skeleton.AnimationName ?? "stopped") + ")";
         var cards = go.GetComponent<CardEffect>();
         if (cards != null)
-            return "card effect " + (go.GetComponent<ParticleSystem>().isPlaying ? "playing" : "stopped");
+            return go.GetComponent<ParticleSystem>().isPlaying ? string.Format(CultureInfo.InvariantCulture, "card effect playing, {0:0} of {1} cards a second",
+                go.GetComponent<ParticleSystem>().emission.rate.constant, cards.MaxParticles) : "card effect stopped";
         var music = go.GetComponent<AudioSource>();
         if (music != null)
             return string.Format(CultureInfo.InvariantCulture, "music volume {0:0.00}", music.volume);

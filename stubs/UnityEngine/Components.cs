@@ -75,7 +75,7 @@ namespace UnityEngine
         public struct EmissionModule
         {
             internal ParticleSystem system;
-            public MinMaxCurve rate { set { system.emissionRate = value.constant; } }
+            public MinMaxCurve rate { get { return new MinMaxCurve(system.emissionRate); } set { system.emissionRate = value.constant; } }
         }
 
         public EmissionModule emission { get { return new EmissionModule { system = this }; } }
