@@ -41,7 +41,6 @@ public class Timer : MonoBehaviour
             {
                 remaining = 0f;
                 running = false;
-                Show();
                 if (OnTimeUp != null)
                     OnTimeUp();
             }

@@ -21,7 +21,7 @@ public abstract class Play : IDisposable
         Console.SetOut(Log);
         Host.Out = Log;
         Billing.Store.SetPaid(false);
-        PlayerPrefs.DeleteAll();
+        Engine.Reset();
     }
 
     /// <summary>Starts with gaze click off, so a long look clicks nothing by itself.</summary>

@@ -128,9 +128,8 @@ namespace UnityEngine
             Save();
         }
 
-        public static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
+        static void Save() { File.WriteAllText(FilePath, JsonSerializer.Serialize(Values)); }
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetInt(string key, int value) { Set(key, value); }
         public static void SetString(string key, string value) { Set(key, value); }
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }

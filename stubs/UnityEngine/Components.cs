@@ -59,9 +59,8 @@ namespace UnityEngine
     [RequireComponent(typeof(ParticleSystemRenderer))]
     public class ParticleSystem : Component
     {
-        public bool playOnAwake = true;
         public bool loop = true;
-        public float duration = 1f;
+        const float duration = 1f;
         [NonSerialized] float emissionRate = 10f;
         [NonSerialized] float time;
         public bool isPlaying { get; private set; }
@@ -87,7 +86,7 @@ namespace UnityEngine
 
         void Awake()
         {
-            if (playOnAwake) Play();
+            Play();
         }
 
         void Update()
