@@ -16,11 +16,12 @@ public abstract class BaseInventory : MonoBehaviour, IInventory {
     }
 
     /// <summary>
-    /// Clears Instance without checking, so an old instance destroyed from Awake also nulls the
-    /// reference; Awake sets it again right after the Destroy call.
+    /// Clears Instance only while it is this one, so an old instance destroyed from a newer one's
+    /// Awake leaves the newer one in place.
     /// </summary>
     protected virtual void OnDestroy() {
-        Instance = null;
+        if (Instance == (IInventory)this)
+            Instance = null;
     }
 
     /// <summary>

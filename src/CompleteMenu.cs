@@ -11,10 +11,14 @@ public class CompleteMenu : MonoBehaviour
 	public Button Exit;
 
 	/// <summary>
-	/// Each call re-binds both buttons and appends new title and item images under their roots.
+	/// Each call re-binds both buttons and replaces the title and item images under their roots.
 	/// </summary>
 	public void Show(GameBase.Level level, System.Action cont, System.Action exit)
 	{
+		for (int i = 0; i < TitleRoot.childCount; i++)
+			Destroy(TitleRoot.GetChild(i).gameObject);
+		for (int i = 0; i < ItemRoot.childCount; i++)
+			Destroy(ItemRoot.GetChild(i).gameObject);
 		Continue.enabled = true;
 		Exit.enabled = true;
 

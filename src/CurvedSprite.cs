@@ -62,7 +62,7 @@ public class CurvedSprite : MonoBehaviour
 		if (renderer == null)
 			renderer = gameObject.AddComponent<MeshRenderer>();
 		else
-			mat = renderer.material;
+			mat = renderer.sharedMaterial;
 		// Sorts above the backdrop, with higher Bias drawing later.
 		renderer.sortingOrder = CurvedPlane.BackgroundPlane + (int)Bias + 1;
 

@@ -9,10 +9,12 @@ public class FailMenu : MonoBehaviour
 	public Button Exit;
 
 	/// <summary>
-	/// Adds a title image on each call; the buttons stay enabled during the fade.
+	/// Replaces the title image on each call; the buttons stay enabled during the fade.
 	/// </summary>
 	public void Show(GameBase.Level level, System.Action replay, System.Action exit)
 	{
+		for (int i = 0; i < TitleRoot.childCount; i++)
+			Destroy(TitleRoot.GetChild(i).gameObject);
 		var titleGfx = Resources.Load<Image>("Locations/" + level.Name);
 		if (titleGfx != null)
 		{

@@ -187,14 +187,14 @@ public class Inventory : BaseInventory {
         // Fisher-Yates over the part after the required block, so the required items stay within
         // the first startIndex places.
         for (int i = array.Count, j = startIndex; j < i; j++) {
-            int r = UnityEngine.Random.Range(startIndex, i);
+            int r = UnityEngine.Random.Range(j, i);
             T t = array[j];
             array[j] = array[r];
             array[r] = t;
         }
 
         for (int i = 0; i < max; i++) {
-            int r = UnityEngine.Random.Range(0, max);
+            int r = UnityEngine.Random.Range(i, max);
             T t = array[i];
             array[i] = array[r];
             array[r] = t;

@@ -159,6 +159,7 @@ public class Main : GameBase
       var cont = false;
       Transform curActor = null;
       var Button = ActorCanvas.GetComponentInChildren<Button>();
+      Button.onClick.RemoveAllListeners();
       Button.onClick.AddListener(() =>
       {
         cont = true;

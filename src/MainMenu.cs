@@ -230,7 +230,7 @@ public class MainMenu : MonoBehaviour
                         // This uses item from the loop rather than thisItem; the arguments are
                         // half the item radius, then distance and angle offsets.
                         AdjustAngle(item.Radius / 2, item.DistOffset, item.Offset, o);
-                        o.enabled = collidable;
+                        sphere.enabled = collidable;
                     }
                 };
                 menuItem.Collidable = collider;

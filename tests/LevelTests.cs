@@ -61,6 +61,18 @@ public class LevelTests : Play
     }
 
     [Fact]
+    public void AnInventoryThatAwakesBeforeTheOldOneIsGoneStaysTheInstance()
+    {
+        StartLevel("MagicShop");
+        SkipDialogue();
+        var older = Find<Inventory>("Inventory");
+        var newer = Object.Instantiate(older);
+        Do("wait 0.1");
+        Assert.True(older == null);
+        Assert.Same(newer, BaseInventory.Instance);
+    }
+
+    [Fact]
     public void HintCardsFlyOutDockOnAFindAndPointAtAListedItem()
     {
         StartLevel("MagicShop");

@@ -13,6 +13,7 @@ public class MainMenuTests : Play
         Assert.NotNull(Find("Case1"));
         Assert.Null(Find("Case2"));
         Assert.False(Find<Collider>("files-Case1").enabled);
+        Assert.True(Find<CurvedSprite>("files-Case1").enabled);
         Assert.Null(Find("Case1").GetComponent<MeshCollider>() as object);
         Assert.Equal(30f, Find<SphereCollider>("Case1").radius);
 

@@ -29,7 +29,6 @@ namespace UnityEngine
         public bool enabled = true;
         public int sortingOrder;
         public Material sharedMaterial;
-        public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
     }
 
     public class MeshRenderer : Renderer { }
