@@ -65,9 +65,9 @@ public class CurvedPlane : MonoBehaviour
 	{
 		var width = BackgroundWidth;
 		var height = BackgroundHeight;
-		var horzRadius = width / (0.0174532924f * Angle);
+		var horzRadius = width / (Mathf.Deg2Rad * Angle);
 		var horzAngle = Angle;
-		var vertAngle = 57.29578f * height / horzRadius;
+		var vertAngle = Mathf.Rad2Deg * height / horzRadius;
 
 		var horzStart = -horzAngle / 2.0f;
 		var vertStart = -vertAngle / 2.0f;
@@ -153,7 +153,7 @@ public class CurvedPlane : MonoBehaviour
 		var width = BackgroundWidth;
 		var height = BackgroundHeight;
 
-		var cylRadius = width / (0.0174532924f * Angle);
+		var cylRadius = width / (Mathf.Deg2Rad * Angle);
 
 		Mesh ret = new Mesh();
 		Vector3[] vertices = new Vector3[2 * (HorizontalSubdivisions + 1)];

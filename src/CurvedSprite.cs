@@ -118,8 +118,8 @@ public class CurvedSprite : MonoBehaviour
 		var horzSubdivisions = Mathf.CeilToInt(proj.HorizontalSubdivisions * ratio) * 4;
 		var vertSubdivisions = Mathf.CeilToInt(proj.VerticalSubdivisions * ratio) * 4;
 
-		var horzRadius = width / (0.0174532924f * horzAngle);
-		var vertAngle = 57.29578f * projHeight / horzRadius;
+		var horzRadius = width / (Mathf.Deg2Rad * horzAngle);
+		var vertAngle = Mathf.Rad2Deg * projHeight / horzRadius;
 
 		// Offsets measure from the backdrop center, e.g. x at 0.75 of width at 120 degrees gives
 		// 30 degrees.
@@ -127,7 +127,7 @@ public class CurvedSprite : MonoBehaviour
 		var vertOffset = vertAngle * (position.y / projHeight - 0.5f);
 
 		var subHorzAngle = horzAngle;
-		var subVertAngle = 57.29578f * height / horzRadius;
+		var subVertAngle = Mathf.Rad2Deg * height / horzRadius;
 
 		var horzStart = horzOffset - subHorzAngle / 2.0f;
 		var vertStart = vertOffset - subVertAngle / 2.0f;

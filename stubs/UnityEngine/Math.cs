@@ -154,6 +154,7 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI / 180f;
+        public const float Rad2Deg = 1f / Deg2Rad;
         public const float Epsilon = float.Epsilon;
 
         public static float Clamp01(float value) { return value < 0f ? 0f : value > 1f ? 1f : value; }
