@@ -27,7 +27,7 @@ public class FaceForwardInventory : MonoBehaviour
 				var xzForw = forw;
 				xzForw.y = 0.0f;
 				xzForw.Normalize();
-				var angle = Mathf.Acos(Vector3.Dot(forw, xzForw)) * 57.29578f;
+				var angle = Mathf.Acos(Vector3.Dot(forw, xzForw)) * Mathf.Rad2Deg;
 				var maxLift = 7.5f;
 				var minAngle = 10.0f;
 				var maxAngle = 30.0f;
@@ -41,7 +41,6 @@ public class FaceForwardInventory : MonoBehaviour
 				}
 				var val = (angle - minAngle) / (maxAngle - minAngle);
 
-				var axis = transform.right;
 				forw = Quaternion.AngleAxis(-Mathf.SmoothStep(0.0f, 1.0f, val) * maxLift, transform.right) * forw;
 			}
 			transform.LookAt(forw * 100 + transform.position);
