@@ -69,7 +69,7 @@ public class LocationController : MonoBehaviour {
         Target = 1f;
         // A per-instance copy, so setting _Level on one location leaves the shared material and
         // the other locations untouched.
-        var material = Instantiate(Background.material) as Material;
+        var material = Instantiate(Background.material);
         material.SetFloat("_Level", Current);
         Background.material = material;
         Button.GetComponent<CanvasFader>().Target = 0f;
