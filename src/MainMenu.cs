@@ -137,10 +137,10 @@ public class MainMenu : MonoBehaviour
             {
                 Background.gameObject.SetActive(true);
                 Fader = Platform.Camera.Fader;
-                Fader.FadeIn(1f, new Action(() =>
+                Fader.FadeIn(1f, () =>
                 {
                     SetItemsEnabled(phys, true);
-                }));
+                });
             });
         });
     }
@@ -169,14 +169,14 @@ public class MainMenu : MonoBehaviour
 
     void Initialize(string configText, string json, Action<GameBase.Level> done)
     {
-        var obj1 = Json.Deserialize(configText) as Dictionary<string, object>;
+        var config = Json.Deserialize(configText) as Dictionary<string, object>;
         // Any mission name that fails to parse falls back to Mission1.
-        caseToLevelMap = Utils.Create.Dictionary<string, GameBase.eUnlockMission, string>(obj1, "caseToMission", o => Utils.Parse.Enum<GameBase.eUnlockMission>(o.ToString(), GameBase.eUnlockMission.Mission1));
+        caseToLevelMap = Utils.Create.Dictionary<string, GameBase.eUnlockMission, string>(config, "caseToMission", o => Utils.Parse.Enum<GameBase.eUnlockMission>(o.ToString(), GameBase.eUnlockMission.Mission1));
 
-        missionToStartLevel = Utils.Create.Dictionary<GameBase.eUnlockMission, string, string, object>(obj1, "missionToLevel", o => o.ToString(), p => Utils.Parse.Enum<GameBase.eUnlockMission>(p.ToString(), GameBase.eUnlockMission.Mission1));
-        requirePurchase = Utils.Create.Dictionary<GameBase.eUnlockMission, string, bool, object>(obj1, "requireUnlock", o => (bool)o, p => Utils.Parse.Enum<GameBase.eUnlockMission>(p.ToString(), GameBase.eUnlockMission.Mission1));
-        var obj2 = Json.Deserialize(json) as Dictionary<string, object>;
-        var map = new GameBase.Level(obj2);
+        missionToStartLevel = Utils.Create.Dictionary<GameBase.eUnlockMission, string, string, object>(config, "missionToLevel", o => o.ToString(), p => Utils.Parse.Enum<GameBase.eUnlockMission>(p.ToString(), GameBase.eUnlockMission.Mission1));
+        requirePurchase = Utils.Create.Dictionary<GameBase.eUnlockMission, string, bool, object>(config, "requireUnlock", o => (bool)o, p => Utils.Parse.Enum<GameBase.eUnlockMission>(p.ToString(), GameBase.eUnlockMission.Mission1));
+        var items = Json.Deserialize(json) as Dictionary<string, object>;
+        var map = new GameBase.Level(items);
 
         var files = Enum.GetValues(typeof(GameBase.eUnlockMission))
             .Cast<GameBase.eUnlockMission>();
@@ -404,7 +404,7 @@ public class MainMenu : MonoBehaviour
         if (!Started)
         {
             // Moves the root 80% of the way toward the main camera over 8 s, matching the fade.
-            var dir = (Camera.main.transform.position - (root).transform.position) * 0.8f;
+            var dir = (Camera.main.transform.position - root.position) * 0.8f;
 
             var loc = root.GetComponentInChildren<LocationController>();
             var start = root.GetComponentInChildren<Button>();
